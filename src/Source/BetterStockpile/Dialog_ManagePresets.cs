@@ -1,0 +1,148 @@
+using RimWorld;
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Verse;
+
+namespace BetterStockpileDesignator
+{
+    [StaticConstructorOnStartup]
+    internal class Dialog_ManagePresets : Window
+    {
+        public Dialog_ManagePresets()
+        {
+            this.doCloseX = true;
+        }
+
+        public override Vector2 InitialSize => new Vector2(640, 540);
+
+        private static Texture2D DeleteX = ContentFinder<Texture2D>.Get("UI/Buttons/Delete");
+
+        private static Texture2D ReorderDown = ContentFinder<Texture2D>.Get("UI/Buttons/ReorderDown");
+
+        private static Texture2D ReorderUp = ContentFinder<Texture2D>.Get("UI/Buttons/ReorderUp");
+
+        private StoragePreset selected;
+
+        private Vector2 scrollPosition;
+
+        public override void DoWindowContents(Rect inRect)
+        {
+            Listing_Standard label = new Listing_Standard(inRect.LeftPartPixels(300f));
+            label.ColumnWidth = 300f;
+
+            // Amount of space the rightside buttons take up
+            float rightside = Text.CalcSize("Rename".Translate()).x + 16f + 24f + 8f + 24f + 24f + 8f;
+
+            if (label.ButtonText("Save".Translate(), null))
+            { 
+                StoragePresets.Save();
+                Close();
+            }
+
+            for (var i = 0; i < StoragePresets.Presets.Count; i++)
+            {
+                var preset = StoragePresets.Presets[i];
+                Rect rect = label.GetRect(24f);
+                Widgets.DrawHighlightIfMouseover(rect);
+                if (this.selected == preset)
+                {
+                    Widgets.DrawHighlightSelected(rect);
+                }
+                GUI.BeginGroup(rect);
+                WidgetRow widgetRow = new WidgetRow(0f, 0f, UIDirection.RightThenUp, 300f, 4f);
+                Rect rect2 = widgetRow.Label(preset.Name, 300f - rightside);
+                if (Widgets.ButtonInvisible(rect2, false))
+                {
+                    this.selected = preset;
+                }
+
+                if (i == 0)
+                    widgetRow.Gap(28f);
+                else
+                {
+                    if (widgetRow.ButtonIcon(ReorderUp, null))
+                    {
+                        StoragePreset tempPreset = StoragePresets.Presets[i];
+                        StoragePresets.Presets[i] = StoragePresets.Presets[i - 1];
+                        StoragePresets.Presets[i - 1] = tempPreset;
+                    }
+                }
+                if (i == StoragePresets.Presets.Count - 1)
+                    widgetRow.Gap(28f);
+                else
+                {
+                    if (widgetRow.ButtonIcon(ReorderDown, null))
+                    {
+                        StoragePreset tempPreset = StoragePresets.Presets[i];
+                        StoragePresets.Presets[i] = StoragePresets.Presets[i + 1];
+                        StoragePresets.Presets[i + 1] = tempPreset;
+                    }
+                }
+
+                if (widgetRow.ButtonText("Rename".Translate(), null, true, false)) {
+                    Find.WindowStack.Add(new Dialog_RenamePreset(preset));
+                }
+
+                if (widgetRow.ButtonIcon(DeleteX, null))
+                {
+                    StoragePresets.Presets.Remove(preset);
+                }
+
+                GUI.EndGroup();
+            }
+            if (label.ButtonText("NewPreset".Translate(), null))
+            {
+                StoragePresets.Presets.Add(new StoragePreset()
+                {
+                    Name = "New Preset",
+                    settings = new StorageSettings()
+                });
+            }
+            label.End();
+
+            if (selected != null)
+            {
+                Rect rect = inRect.RightPartPixels(300f);
+                GUI.BeginGroup(rect);
+                Text.Font = GameFont.Small;
+                Rect rect1 = new Rect(0f, 0f, 160f, 29f);
+                if (Widgets.ButtonText(rect1, "Priority".Translate() + ": " + (object)this.selected.settings.Priority.Label(), true, false, true))
+                {
+                    List<FloatMenuOption> opts = new List<FloatMenuOption>();
+                    foreach (object pr1 in Enum.GetValues(typeof(StoragePriority)))
+                    {
+                        if ((StoragePriority)pr1 == StoragePriority.Unstored) continue;
+                        StoragePriority localPr = (StoragePriority)pr1;
+                        opts.Add(new FloatMenuOption(((string)localPr.Label()).CapitalizeFirst(), (Action)(() =>
+                        {
+                            this.selected.settings.Priority = localPr;
+                        }), MenuOptionPriority.Default, null, null, 0.0f, null, null));
+                    }
+                    Find.WindowStack.Add((Window)new FloatMenu(opts));
+                }
+                UIHighlighter.HighlightOpportunity(rect1, "StoragePriority");
+                ThingFilter parentFilter = (ThingFilter)null;
+                Rect outRect = new Rect(0.0f, 35f, rect.width, rect.height - 70f);
+                ThingFilterUI.DoThingFilterConfigWindow(outRect, ref this.scrollPosition, this.selected.settings.filter, parentFilter, 8, (IEnumerable<ThingDef>)null, (IEnumerable<SpecialThingFilterDef>)null);
+                outRect = new Rect(0.0f, rect.height - 29f, rect.width, 29f);
+                if (Widgets.ButtonText(outRect, "Presets".Translate(), true, false, true))
+                {
+                    List<FloatMenuOption> opts = new List<FloatMenuOption>();
+                    foreach (StoragePreset preset in StoragePresets.Presets)
+                    {
+                        StorageSettings presetsettings = preset.settings;
+                        opts.Add(new FloatMenuOption(preset.Name, (Action)(() =>
+                        {
+                            this.selected.settings.CopyFrom(presetsettings);
+                        }), MenuOptionPriority.Default, null, null, 0.0f, null, null));
+                    }
+                    Find.WindowStack.Add((Window)new FloatMenu(opts));
+                }
+                GUI.EndGroup();
+            }
+        }
+
+        
+    }
+}
