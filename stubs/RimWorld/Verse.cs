@@ -66,7 +66,7 @@ public class ThingFilter : IExposable
 
 public struct IntVec3
 {
-    public int x, y, z;
+    public int x, z;
 }
 
 public abstract class Zone
