@@ -43,30 +43,28 @@ namespace BetterStockpileDesignator
         {
             base.DoExtraGuiControls(leftX, bottomY);
             var screenRect = new Rect(leftX, UI.screenHeight - 35 - ((MainTabWindow_Architect)MainTabDefOf.Architect.Window).WinHeight - 480f, 300f, 480f);
-            Find.WindowStack.ImmediateWindow(2145132, screenRect, WindowLayer.GameUI, (Action)(() =>
+            Find.WindowStack.ImmediateWindow(2145132, screenRect, WindowLayer.GameUI, () =>
             {
                 Rect inRect = new Rect(0.0f, 0.0f, 300f, 480f).ContractedBy(10f);
                 GUI.BeginGroup(inRect);
                 Text.Font = GameFont.Small;
                 Rect rect1 = new Rect(0.0f, 0.0f, 160f, 29f);
-                if (Widgets.ButtonText(rect1, "Priority".Translate() + ": " + (object)this.settings.Priority.Label(), true, false, true))
+                if (Widgets.ButtonText(rect1, "Priority".Translate() + ": " + this.settings.Priority.Label(), true, false, true))
                 {
                     List< FloatMenuOption> opts = new List<FloatMenuOption>();
-                    foreach (object pr1 in Enum.GetValues(typeof(StoragePriority)))
+                    foreach (StoragePriority priority in Enum.GetValues(typeof(StoragePriority)))
                     {
-                        if ((StoragePriority)pr1 == StoragePriority.Unstored) continue;
-                        StoragePriority localPr = (StoragePriority)pr1;
-                        opts.Add(new FloatMenuOption(((string)localPr.Label()).CapitalizeFirst(), (Action)(() =>
+                        if (priority == StoragePriority.Unstored) continue;
+                        opts.Add(new FloatMenuOption(priority.Label().CapitalizeFirst(), () =>
                         {
-                            this.settings.Priority = localPr;
-                        }), MenuOptionPriority.Default, null, null, 0.0f, null, null));
+                            this.settings.Priority = priority;
+                        }, MenuOptionPriority.Default, null, null, 0.0f, null, null));
                     }
-                    Find.WindowStack.Add((Window)new FloatMenu(opts));
+                    Find.WindowStack.Add(new FloatMenu(opts));
                 }
                 UIHighlighter.HighlightOpportunity(rect1, "StoragePriority");
-                ThingFilter parentFilter = (ThingFilter)null;
                 Rect outRect = new Rect(0.0f, 35f, inRect.width, inRect.height - 70f);
-                ThingFilterUI.DoThingFilterConfigWindow(outRect, ref this.scrollPosition, this.settings.filter, parentFilter, 8, (IEnumerable<ThingDef>)null, (IEnumerable<SpecialThingFilterDef>)null);
+                ThingFilterUI.DoThingFilterConfigWindow(outRect, ref this.scrollPosition, this.settings.filter, null, 8, null, null);
                 outRect = new Rect(0.0f, inRect.height - 29f, inRect.width, 29f);
                 if (Widgets.ButtonText(outRect, "Presets".Translate(), true, false, true))
                 {
@@ -74,19 +72,19 @@ namespace BetterStockpileDesignator
                     foreach (StoragePreset preset in StoragePresets.Presets)
                     {
                         StorageSettings presetsettings = preset.settings;
-                        opts.Add(new FloatMenuOption(preset.Name, (Action)(() =>
+                        opts.Add(new FloatMenuOption(preset.Name, () =>
                         {
                             this.settings.CopyFrom(presetsettings);
-                        }), MenuOptionPriority.Default, null, null, 0.0f, null, null));
+                        }, MenuOptionPriority.Default, null, null, 0.0f, null, null));
                     }
-                    opts.Add(new FloatMenuOption("ManagePresets".Translate(), (Action)(() =>
+                    opts.Add(new FloatMenuOption("ManagePresets".Translate(), () =>
                     {
-                        Find.WindowStack.Add((Window)new Dialog_ManagePresets());
-                    }), MenuOptionPriority.Default, null, null, 0.0f, null, null));
-                    Find.WindowStack.Add((Window)new FloatMenu(opts));
+                        Find.WindowStack.Add(new Dialog_ManagePresets());
+                    }, MenuOptionPriority.Default, null, null, 0.0f, null, null));
+                    Find.WindowStack.Add(new FloatMenu(opts));
                 }
                 GUI.EndGroup();
-            }), true, false, 1f);
+            }, true, false, 1f);
         }
 
         private IStoreSettingsParent LastSelectedSettingsParent;

@@ -107,24 +107,22 @@ namespace BetterStockpileDesignator
                 GUI.BeginGroup(rect);
                 Text.Font = GameFont.Small;
                 Rect rect1 = new Rect(0f, 0f, 160f, 29f);
-                if (Widgets.ButtonText(rect1, "Priority".Translate() + ": " + (object)this.selected.settings.Priority.Label(), true, false, true))
+                if (Widgets.ButtonText(rect1, "Priority".Translate() + ": " + this.selected.settings.Priority.Label(), true, false, true))
                 {
                     List<FloatMenuOption> opts = new List<FloatMenuOption>();
-                    foreach (object pr1 in Enum.GetValues(typeof(StoragePriority)))
+                    foreach (StoragePriority priority in Enum.GetValues(typeof(StoragePriority)))
                     {
-                        if ((StoragePriority)pr1 == StoragePriority.Unstored) continue;
-                        StoragePriority localPr = (StoragePriority)pr1;
-                        opts.Add(new FloatMenuOption(((string)localPr.Label()).CapitalizeFirst(), (Action)(() =>
+                        if (priority == StoragePriority.Unstored) continue;
+                        opts.Add(new FloatMenuOption(priority.Label().CapitalizeFirst(), () =>
                         {
-                            this.selected.settings.Priority = localPr;
-                        }), MenuOptionPriority.Default, null, null, 0.0f, null, null));
+                            this.selected.settings.Priority = priority;
+                        }, MenuOptionPriority.Default, null, null, 0.0f, null, null));
                     }
-                    Find.WindowStack.Add((Window)new FloatMenu(opts));
+                    Find.WindowStack.Add(new FloatMenu(opts));
                 }
                 UIHighlighter.HighlightOpportunity(rect1, "StoragePriority");
-                ThingFilter parentFilter = (ThingFilter)null;
                 Rect outRect = new Rect(0.0f, 35f, rect.width, rect.height - 70f);
-                ThingFilterUI.DoThingFilterConfigWindow(outRect, ref this.scrollPosition, this.selected.settings.filter, parentFilter, 8, (IEnumerable<ThingDef>)null, (IEnumerable<SpecialThingFilterDef>)null);
+                ThingFilterUI.DoThingFilterConfigWindow(outRect, ref this.scrollPosition, this.selected.settings.filter, null, 8, null, null);
                 outRect = new Rect(0.0f, rect.height - 29f, rect.width, 29f);
                 if (Widgets.ButtonText(outRect, "Presets".Translate(), true, false, true))
                 {
@@ -132,12 +130,12 @@ namespace BetterStockpileDesignator
                     foreach (StoragePreset preset in StoragePresets.Presets)
                     {
                         StorageSettings presetsettings = preset.settings;
-                        opts.Add(new FloatMenuOption(preset.Name, (Action)(() =>
+                        opts.Add(new FloatMenuOption(preset.Name, () =>
                         {
                             this.selected.settings.CopyFrom(presetsettings);
-                        }), MenuOptionPriority.Default, null, null, 0.0f, null, null));
+                        }, MenuOptionPriority.Default, null, null, 0.0f, null, null));
                     }
-                    Find.WindowStack.Add((Window)new FloatMenu(opts));
+                    Find.WindowStack.Add(new FloatMenu(opts));
                 }
                 GUI.EndGroup();
             }
