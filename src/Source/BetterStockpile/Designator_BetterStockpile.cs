@@ -48,8 +48,8 @@ namespace BetterStockpileDesignator
                 Rect inRect = new Rect(0.0f, 0.0f, 300f, 480f).ContractedBy(10f);
                 GUI.BeginGroup(inRect);
                 Text.Font = GameFont.Small;
-                Rect rect1 = new Rect(0.0f, 0.0f, 160f, 29f);
-                if (Widgets.ButtonText(rect1, "Priority".Translate() + ": " + this.settings.Priority.Label(), true, false, true))
+                Rect priorityRect = new Rect(0.0f, 0.0f, 160f, 29f);
+                if (Widgets.ButtonText(priorityRect, "Priority".Translate() + ": " + this.settings.Priority.Label(), true, false, true))
                 {
                     List< FloatMenuOption> opts = new List<FloatMenuOption>();
                     foreach (StoragePriority priority in Enum.GetValues(typeof(StoragePriority)))
@@ -62,7 +62,7 @@ namespace BetterStockpileDesignator
                     }
                     Find.WindowStack.Add(new FloatMenu(opts));
                 }
-                UIHighlighter.HighlightOpportunity(rect1, "StoragePriority");
+                UIHighlighter.HighlightOpportunity(priorityRect, "StoragePriority");
                 Rect outRect = new Rect(0.0f, 35f, inRect.width, inRect.height - 70f);
                 ThingFilterUI.DoThingFilterConfigWindow(outRect, ref this.scrollPosition, this.settings.filter, null, 8, null, null);
                 outRect = new Rect(0.0f, inRect.height - 29f, inRect.width, 29f);

@@ -28,13 +28,13 @@ namespace BetterStockpileDesignator
 
         public override void DoWindowContents(Rect inRect)
         {
-            Listing_Standard label = new Listing_Standard(inRect.LeftPartPixels(300f));
-            label.ColumnWidth = 300f;
+            Listing_Standard listing = new Listing_Standard(inRect.LeftPartPixels(300f));
+            listing.ColumnWidth = 300f;
 
             // Amount of space the rightside buttons take up
             float rightside = Text.CalcSize("Rename".Translate()).x + 16f + 24f + 8f + 24f + 24f + 8f;
 
-            if (label.ButtonText("Save".Translate(), null))
+            if (listing.ButtonText("Save".Translate(), null))
             { 
                 StoragePresets.Save();
                 Close();
@@ -43,7 +43,7 @@ namespace BetterStockpileDesignator
             for (var i = 0; i < StoragePresets.Presets.Count; i++)
             {
                 var preset = StoragePresets.Presets[i];
-                Rect rect = label.GetRect(24f);
+                Rect rect = listing.GetRect(24f);
                 Widgets.DrawHighlightIfMouseover(rect);
                 if (this.selected == preset)
                 {
@@ -51,8 +51,8 @@ namespace BetterStockpileDesignator
                 }
                 GUI.BeginGroup(rect);
                 WidgetRow widgetRow = new WidgetRow(0f, 0f, UIDirection.RightThenUp, 300f, 4f);
-                Rect rect2 = widgetRow.Label(preset.Name, 300f - rightside);
-                if (Widgets.ButtonInvisible(rect2, false))
+                Rect nameRect = widgetRow.Label(preset.Name, 300f - rightside);
+                if (Widgets.ButtonInvisible(nameRect, false))
                 {
                     this.selected = preset;
                 }
@@ -91,7 +91,7 @@ namespace BetterStockpileDesignator
 
                 GUI.EndGroup();
             }
-            if (label.ButtonText("NewPreset".Translate(), null))
+            if (listing.ButtonText("NewPreset".Translate(), null))
             {
                 StoragePresets.Presets.Add(new StoragePreset()
                 {
@@ -99,15 +99,15 @@ namespace BetterStockpileDesignator
                     settings = new StorageSettings()
                 });
             }
-            label.End();
+            listing.End();
 
             if (selected != null)
             {
                 Rect rect = inRect.RightPartPixels(300f);
                 GUI.BeginGroup(rect);
                 Text.Font = GameFont.Small;
-                Rect rect1 = new Rect(0f, 0f, 160f, 29f);
-                if (Widgets.ButtonText(rect1, "Priority".Translate() + ": " + this.selected.settings.Priority.Label(), true, false, true))
+                Rect priorityRect = new Rect(0f, 0f, 160f, 29f);
+                if (Widgets.ButtonText(priorityRect, "Priority".Translate() + ": " + this.selected.settings.Priority.Label(), true, false, true))
                 {
                     List<FloatMenuOption> opts = new List<FloatMenuOption>();
                     foreach (StoragePriority priority in Enum.GetValues(typeof(StoragePriority)))
@@ -120,7 +120,7 @@ namespace BetterStockpileDesignator
                     }
                     Find.WindowStack.Add(new FloatMenu(opts));
                 }
-                UIHighlighter.HighlightOpportunity(rect1, "StoragePriority");
+                UIHighlighter.HighlightOpportunity(priorityRect, "StoragePriority");
                 Rect outRect = new Rect(0.0f, 35f, rect.width, rect.height - 70f);
                 ThingFilterUI.DoThingFilterConfigWindow(outRect, ref this.scrollPosition, this.selected.settings.filter, null, 8, null, null);
                 outRect = new Rect(0.0f, rect.height - 29f, rect.width, 29f);

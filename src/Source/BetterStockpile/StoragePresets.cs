@@ -14,12 +14,12 @@ namespace BetterStockpileDesignator
         static StoragePresets()
         {
             Presets = new List<StoragePreset>();
-            string BetterStockpilePresetsFolder = Path.Combine(GenFilePaths.SaveDataFolderPath, "BetterStockpilePresets.xml");
-            if (File.Exists(BetterStockpilePresetsFolder))
+            string presetsFilePath = Path.Combine(GenFilePaths.SaveDataFolderPath, "BetterStockpilePresets.xml");
+            if (File.Exists(presetsFilePath))
             {
                 try
                 {
-                    Scribe.InitLoading(BetterStockpilePresetsFolder);
+                    Scribe.InitLoading(presetsFilePath);
                     Scribe_Collections.LookList<StoragePreset>(ref Presets, "presets");
                     CrossRefResolver.ResolveAllCrossReferences();
                     PostLoadInitter.DoAllPostLoadInits();
